@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, so instances carry no state or behaviour.
+/// </summary>
+class Untitled { }
