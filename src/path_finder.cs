@@ -49,3 +49,55 @@ public struct Way
         dist = new_dist;
     }
 }
+
+/// <summary>
+/// A tile position. Compared by value, so it can be a Dictionary key.
+/// </summary>
+public struct Point
+{
+    public int x;
+    public int y;
+
+    public Point(int new_x, int new_y)
+    {
+        x = new_x;
+        y = new_y;
+    }
+
+    /// <summary>
+    /// True when outside the rectangle; the maxima are inside.
+    /// </summary>
+    public bool out_of_bounds(int minX, int minY, int maxX, int maxY)
+    {
+        return x < minX || y < minY || x > maxX || y > maxY;
+    }
+
+    /// <summary>
+    /// The direction of a step from one point to another, one number for each of the 9 signs of
+    /// (dx, dy); steps in the same direction give the same number.
+    /// </summary>
+    public static int GetDirection(Point from, Point to)
+    {
+        return (System.Math.Sign(to.x - from.x) + 1) * 3 + System.Math.Sign(to.y - from.y) + 1;
+    }
+
+    public static bool operator ==(Point a, Point b)
+    {
+        return a.x == b.x && a.y == b.y;
+    }
+
+    public static bool operator !=(Point a, Point b)
+    {
+        return !(a == b);
+    }
+
+    public override bool Equals(object obj)
+    {
+        return obj is Point && this == (Point)obj;
+    }
+
+    public override int GetHashCode()
+    {
+        return x * 7919 + y;
+    }
+}

@@ -2479,7 +2479,7 @@ public class s2df_main_cam : MonoBehaviour
 	///	color stuff -> color sets
 	///
 	
-	public Color get_color(string color_name, int v_white_fac)
+	public Color get_color(string color_name, int v_white_fac = 0)
 	{
 		// The white factor is clamped to 0..3 to index the 4-shade sets. Unknown names fall back
 		// to grey.

@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game through the start's own code, with saves in a fresh temporary folder.
+/// </summary>
+public static class Play
+{
+	static readonly string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+	[ModuleInitializer]
+	internal static void PointSavesAtTemp()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+	}
+
+	/// <summary>A new game; keepSaves leaves the saves and options of the games before.</summary>
+	public static Game New(bool keepSaves = false)
+	{
+		if(!keepSaves && Directory.Exists(data))	Directory.Delete(data, true);
+		return new Game();
+	}
+
+	/// <summary>Runs the commands; fails on any exception the scripts threw.</summary>
+	public static string Run(this Game game, params string[] commands)
+	{
+		string output = string.Empty;
+		foreach(string c in commands)
+		{
+			output += game.Command(c);
+			Assert.Empty(Engine.Errors);
+		}
+		return output;
+	}
+}
