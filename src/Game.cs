@@ -111,11 +111,32 @@ public class Game
 		foreach(GUIText t in Engine.VisibleTexts())
 		{
 			if(t.gameObject.name.EndsWith("_shadow"))	continue;
-			string text = Regex.Replace(t.text ?? string.Empty, "</?(color|b|i|size)[^>]*>", string.Empty).Trim('\n', ' ', '\t');
+			string text = Strip(t.text ?? string.Empty).Trim('\n', ' ', '\t');
 			if(text.Length > 0)	sb.Append(text).Append('\n');
 		}
 		return sb.ToString();
 	}
+
+	/// <summary>
+	/// Drops the rich text tags; the menu's cursor colour becomes "&gt;" before and "&lt;" after
+	/// the selected entry, so a reader sees it.
+	/// </summary>
+	static string Strip(string text)
+	{
+		Stack<bool> open = new Stack<bool>();
+		return Regex.Replace(text, "<(/?)(color|b|i|size)(=[^>]*)?>", m =>
+		{
+			if(m.Groups[1].Value.Length == 0)
+			{
+				bool cursor = m.Groups[3].Value == "=" + CursorColor;
+				open.Push(cursor);
+				return cursor ? ">" : string.Empty;
+			}
+			return open.Count > 0 && open.Pop() ? "<" : string.Empty;
+		});
+	}
+
+	const string CursorColor = "#888800ff";
 
 	//= = = = the scene = = = =
 
