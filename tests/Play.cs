@@ -37,4 +37,23 @@ public static class Play
 		}
 		return output;
 	}
+
+	/// <summary>Presses each key for a frame, then waits out the menu's input pause.</summary>
+	public static string Press(this Game game, params string[] keys)
+	{
+		string output = string.Empty;
+		foreach(string k in keys)	output += game.Run(k, "10");
+		return output;
+	}
+
+	/// <summary>Waits out the splash and confirms the start screen.</summary>
+	public static string ToMainMenu(this Game game)
+	{
+		return game.Run("300") + game.Press("return");
+	}
+
+	public static T Get<T>(this Game game) where T : Component
+	{
+		return game.cam.GetComponent<T>();
+	}
 }
