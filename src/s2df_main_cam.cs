@@ -1711,6 +1711,7 @@ public class s2df_main_cam : MonoBehaviour
 	public void SavePlayer(int i)
 	{
 		Save.save (player_heroes[i], heroNames[i]);
+		savaDataChanged = true;
 	}
 
 	public int CountPlayers()

@@ -52,6 +52,12 @@ public static class Play
 		return game.Run("300") + game.Press("return");
 	}
 
+	/// <summary>From the main menu with no saves: Play Adventure, the Knight, the name "1", Okay.</summary>
+	public static string CreateHero(this Game game)
+	{
+		return game.Press("s", "s", "s", "down", "down", "down", "down", "right", "s");
+	}
+
 	public static T Get<T>(this Game game) where T : Component
 	{
 		return game.cam.GetComponent<T>();

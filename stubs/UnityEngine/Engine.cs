@@ -166,7 +166,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 			{
-				if (mb.started || !mb.awoken || mb.destroyed || !mb.go.activeInHierarchy) continue;
+				if (mb.started || !mb.awoken || mb.destroyed || mb.destroyPending || !mb.go.activeInHierarchy) continue;
 				mb.started = true;
 				Call(mb, "Start");
 			}
