@@ -213,6 +213,7 @@ public class Game
 		Tileset tiles = cam.AddComponent<Tileset>();
 
 		pool.parentPool = Obj("Pool");
+		pool.poolPaths = "Room/abyss Destrs/0_giant Destrs/0_high_0 Destrs/0_high_1 Destrs/0_low_0 Destrs/0_low_1 Destrs/0_low_2 Destrs/0_low_3 Destrs/0_low_4 Destrs/0_low_5 Destrs/0_statue_0 Destrs/0_torch_0 Effects/0_destr_death Effects/0_giant_open Effects/being_hit Effects/being_hit_crit Effects/being_hit_guard Effects/hero_death Effects/level_up Effects/unit_death Enemies/Bat0 Enemies/Bat1 Enemies/Ghost0 Enemies/Ghost1 Enemies/Headless0 Enemies/Headless1 Enemies/Skeleton0 Enemies/Skeleton1 Enemies/SpearWyrm0 Enemies/SpearWyrm1 Enemies/Spider0 Enemies/Spider1 Enemies/Wyrm0 Enemies/Wyrm1 Enemies/_Boss_Bat1 Enemies/_Boss_Codon0 Enemies/_Boss_Ghost1 Enemies/_Boss_Headless1 Enemies/_Boss_SpearWyrm1 Enemies/_Boss_WindEle0 Enemies/_Boss_Wyrm1".Split(' ');
 		roots.Add(pool.parentPool);
 
 		GameObject world = Obj("World");
