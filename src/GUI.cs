@@ -1721,12 +1721,12 @@ public class GUI : MonoBehaviour {
 			return "Player "+(pvpForceControl[fc]+1);
 		}
 		/// <summary>
-		/// Default teams are set only while no entry is above 0. The choosing player gets force 0
-		/// and the rest follow in rotation. For example, i=2 gives 2,3,0,1.
+		/// Default teams are set only while every entry is Bot (-1). The choosing player gets
+		/// force 0 and the rest follow in rotation. For example, i=2 gives 2,3,0,1.
 		/// </summary>
 		private void PVPSetDefaultTeams(int i){	//if no team has been set, all
 			int numGladiators = 4;
-			if(pvpForceControl[0] > 0 || pvpForceControl[1] > 0 || pvpForceControl[2] > 0 || pvpForceControl[3] > 0)
+			if(pvpForceControl[0] >= 0 || pvpForceControl[1] >= 0 || pvpForceControl[2] >= 0 || pvpForceControl[3] >= 0)
 				return;	//any other setting has been made, just check afterwards result for bullshit
 			pvpForceControl[0] = i;
 			pvpForceControl[1] = (i+1) % numGladiators;
