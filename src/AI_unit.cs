@@ -142,6 +142,13 @@ public class AI_unit : MonoBehaviour
 	{
 		if(!ini_done) return;
 		
+		// The old zones go, so Start builds them anew with indices that match zoneTargets.
+		foreach(GameObject zone in zones)
+		{
+			Destroy(zone);
+		}
+		zones.Clear();
+		zoneTargets.Clear();
 		ini_done	= false;
 	}
 	

@@ -615,9 +615,8 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	/// </summary>
 	public static void ShuffleArray<T>(T[] arr) {
 		if(arr.Length <= 1) {return;}
-	    System.Random rand = new System.Random();
 	    for(int i = arr.Length - 1; i > 0; i--) {
-	        int n = (int) (rand.NextDouble() * (i+1));//n value between (0 and i+1)
+	        int n = Random.Range(0, i+1);//n value between (0 and i+1)
 	        T temp = arr[i];
 	        arr[i] = arr[n];
 	        arr[n] = temp;

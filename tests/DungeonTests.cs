@@ -24,4 +24,212 @@ public class DungeonTests
 		}
 		Assert.InRange(doors, 1, 4);
 	}
+
+	[Fact]
+	public void HeroWalksIsStoppedByWallsAndPlaysHisSkills()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		Transform hero = main.player_heroes[0].transform;
+		AnimationController ani = hero.GetComponent<AnimationController>();
+		game.Run("left*40", "up*100");
+		float y = hero.position.y;
+		game.Run("up*30");
+		Assert.Equal(83.25f, hero.position.x, 2);
+		Assert.Equal(y, hero.position.y);
+		Assert.InRange(y, 25f, 25.7f);
+		game.Run("s", "20", "s");
+		Assert.Equal("knight_a2", ani.atSkillName);
+		game.Run("20", "s");
+		Assert.Equal("knight_a3", ani.atSkillName);
+		game.Run("60", "a", "10");
+		Assert.Equal("sky_slash", ani.atSkillName);
+		Assert.NotNull(Find(main.parent_shots, "Shots/shot_sky_slash"));
+		game.Run("60", "a");
+		Assert.Equal("[default]", ani.atSkillName);
+		game.Run("d");
+		Assert.Equal("sword_blast", ani.atSkillName);
+		game.Run("60", "w", "30");
+		Assert.Equal("shield_dash", ani.atSkillName);
+		Assert.True(hero.position.x < 81f);
+		game.Run("60", "e", "2");
+		Assert.Equal(0.5f, hero.GetComponent<obj_unit>().buffBonus.damageTaken);
+	}
+
+	[Fact]
+	public void EnemiesSpotWalkToAndHitTheHeroAndDieUnderHisHits()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		obj_unit hero = main.player_heroes[0].GetComponent<obj_unit>();
+		Steer(game, "door_top", 100, 0);
+		GameObject room = main.get_current_room_obj();
+		Transform enemy;
+		int units = Units(room, hero.transform, out enemy);
+		float far = Near(enemy, hero.transform);
+		for(int i = 0; i < 60 && hero.UNIT_HP == hero.max_HP; i++)	game.Run("10");
+		Assert.InRange(hero.UNIT_HP, 1f, hero.max_HP - 1f);
+		Assert.Equal("flinch", hero.GetComponent<AnimationController>().atSkillName);
+		Assert.Equal(hero.UNIT_HP / hero.max_HP, Find(hero.gameObject, "HP_bar").GetComponent<hp_bar>().fill.transform.localScale.x);
+		Units(room, hero.transform, out enemy);
+		Assert.True(Near(enemy, hero.transform) < far);
+		game.Run("24", enemy.position.x < hero.transform.position.x ? "left" : "right", "a", "12");
+		Assert.True(enemy.GetComponent<AnimationController>().isAir);
+		string output = Steer(game, null, 300, units - 1);
+		Assert.Equal(units - 1, Units(room, hero.transform, out enemy));
+		Assert.Contains("1\n2.00%\n", output);
+		Assert.NotNull(Find(main.parent_effects, "Effects/unit_death"));
+	}
+
+	[Fact]
+	public void DestructiblesBreakAndDropPowerupsThatTheHeroCollects()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		GameObject room = Camera.main.GetComponent<s2df_main_cam>().get_current_room_obj();
+		int destrs = Count(room, "destr");
+		game.Run("right*40", "s", "40");
+		Assert.Equal(destrs - 1, Count(room, "destr"));
+		Assert.EndsWith("gold:\n21.00\n21.43\n0\n", game.Screen());
+		game.Run("right*60", "s", "40");
+		Assert.Equal(destrs - 3, Count(room, "destr"));
+		Assert.EndsWith("gold:\n21.00\n21.43\n1\n", game.Screen());
+		Assert.Equal(0, Count(room, "powerup"));
+	}
+
+	[Fact]
+	public void ClearedRoomsOpenTheirDoorsGiveExpAndLeadToTheNextRoom()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		GameObject hero = main.player_heroes[0];
+		Steer(game, "door_bottom", 100, 0);
+		GameObject room = main.get_current_room_obj();
+		Assert.True(Find(room, "door_top").GetComponent<door>().blocker.activeSelf);
+		string output = Steer(game, null, 400, 0);
+		Assert.False(Find(room, "door_top").GetComponent<door>().blocker.activeSelf);
+		Assert.Contains("exp:\n1\n56.00%\n", output);
+		Assert.Equal(28, Save.load(main.heroNames[0]).curEXP);
+		Steer(game, "door_top", 400, 0);
+		Steer(game, "door_right", 400, 0);
+		room = main.get_current_room_obj();
+		Transform enemy;
+		Units(room, hero.transform, out enemy);
+		game.Run("60");
+		Assert.Equal(95f, Camera.main.transform.position.x, 1);
+		Assert.Equal(-0.231f + 5 * 0.3791f + 5 * 19f, main.Minimap_at_room.transform.position.x, 1);
+		Assert.Equal(hero, enemy.GetComponent<AI_unit>().target);
+		output = Steer(game, null, 800, 0);
+		Assert.Contains("level:\nexp:\n2\n5.00%\n", output);
+		Assert.NotNull(Find(main.parent_effects, "Effects/level_up"));
+		Assert.Equal(2, Save.load(main.heroNames[0]).unit_level);
+	}
+
+	[Fact]
+	public void PooledEnemyTakenAgainKeepsOneSetOfZones()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		Steer(game, "door_top", 100, 0);
+		Transform enemy;
+		Units(main.get_current_room_obj(), main.player_heroes[0].transform, out enemy);
+		game.Run("10");
+		int zones = Count(enemy.gameObject, "zone");
+		// What GSF.createObj does with a pooled object, then entering its room.
+		Camera.main.GetComponent<Pooling>().ResetObj(enemy.gameObject);
+		enemy.GetComponent<AI_unit>().change_room();
+		game.Run("1");
+		Assert.Equal(zones, Count(enemy.gameObject, "zone"));
+	}
+
+	[Fact]
+	public void TheSameKeysBuildTheSameDungeon()
+	{
+		Assert.Equal(Built(), Built());
+	}
+
+	static string Built()
+	{
+		Play.New().ToDungeon();
+		string names = string.Empty;
+		foreach(Transform room in Camera.main.GetComponent<s2df_main_cam>().Rooms.transform)
+		{
+			foreach(Transform t in room)	names += t.gameObject.name + " ";
+		}
+		return names;
+	}
+
+	static int Count(GameObject parent, string tag)
+	{
+		int count = 0;
+		foreach(Transform t in parent.transform)
+		{
+			if(t.tag == tag)	count++;
+		}
+		return count;
+	}
+
+	static GameObject Find(GameObject parent, string name)
+	{
+		foreach(Transform t in parent.transform)
+		{
+			if(t.gameObject.name == name && t.gameObject.activeSelf)	return t.gameObject;
+		}
+		return null;
+	}
+
+	static float Near(Transform a, Transform b)
+	{
+		return Mathf.Abs(a.position.x - b.position.x) + Mathf.Abs(a.position.y - b.position.y);
+	}
+
+	/// <summary>The units in a room and the nearest one to the hero.</summary>
+	static int Units(GameObject room, Transform hero, out Transform nearest)
+	{
+		int count = 0;
+		nearest = null;
+		foreach(Transform t in room.transform)
+		{
+			if(!t.GetComponent<obj_unit>())	continue;
+			count++;
+			if(nearest == null || Near(t, hero) < Near(nearest, hero))	nearest = t;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// Plays the hero with typed keys: he walks to the nearest unit of the room, or with no more
+	/// than the given units left into the named door, lines up with it and hits it; he hits what
+	/// stops him and steps aside. Ends when the room changes, no target is left or after the steps.
+	/// </summary>
+	static string Steer(Game game, string door, int steps, int leave)
+	{
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		GameObject room = main.get_current_room_obj();
+		Transform hero = main.player_heroes[0].transform;
+		string output = string.Empty;
+		float lastX = 0f, lastY = 0f;
+		bool moved = false;
+		for(int i = 0; i < steps && main.get_current_room_obj() == room; i++)
+		{
+			Transform target;
+			if(Units(room, hero, out target) <= leave)	target = Find(room, door) ? Find(room, door).transform : null;
+			if(target == null)	break;
+			float dx = target.position.x - hero.position.x, dy = target.position.y - hero.position.y;
+			door d = target.GetComponent<door>();
+			bool stuck = moved && hero.position.x == lastX && hero.position.y == lastY;
+			bool alongY = d ? d.move_to % 2 == 1 && Mathf.Abs(dx) < 0.5f || d.move_to % 2 == 0 && Mathf.Abs(dy) > 0.4f : Mathf.Abs(dy) > 0.4f;
+			lastX = hero.position.x;
+			lastY = hero.position.y;
+			moved = d || Mathf.Abs(dx) > 1.3f || Mathf.Abs(dy) > 0.4f;
+			string side = dx < 0 ? "left" : "right", vertical = dy < 0 ? "down" : "up";
+			string keys = !moved ? side + ";s;12" : stuck ? side + ";s;12;" + (alongY ? side : vertical) + "*12" : (alongY ? vertical : side) + "*6";
+			output += game.Run(keys.Split(';'));
+		}
+		return output;
+	}
 }
