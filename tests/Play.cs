@@ -26,13 +26,6 @@ public static class Play
 		return new Game();
 	}
 
-	/// <summary>Creates a Knight from the start screen and presses Start! on the prepare screen.</summary>
-	public static string ToDungeon(this Game game)
-	{
-		return game.Run("300", "return", "10", "s", "10", "s", "10", "s", "10", "down", "10", "down", "10",
-			"down", "10", "down", "10", "right", "10", "s", "10", "s", "10", "s", "10");
-	}
-
 	/// <summary>Runs the commands; fails on any exception the scripts threw.</summary>
 	public static string Run(this Game game, params string[] commands)
 	{
@@ -63,6 +56,12 @@ public static class Play
 	public static string CreateHero(this Game game)
 	{
 		return game.Press("s", "s", "s", "down", "down", "down", "down", "right", "s");
+	}
+
+	/// <summary>Creates a Knight from the start screen and presses Start! on the prepare screen.</summary>
+	public static string ToDungeon(this Game game)
+	{
+		return game.ToMainMenu() + game.CreateHero() + game.Press("s", "s");
 	}
 
 	public static T Get<T>(this Game game) where T : Component
