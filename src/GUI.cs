@@ -1649,7 +1649,7 @@ public class GUI : MonoBehaviour {
 			else		minStr = min+":";
 			float seconds = _secs - min * 60f;
 			if(seconds < 0f) seconds = 0f;
-			string secsStr = seconds.ToString("0.000");
+			string secsStr = seconds.ToString("00.000");
 			return minStr+secsStr;
 		}
 	private List<List<string>> GetContentPrepare(int i, int s){	//prepare start, or shop after stage clear
