@@ -47,7 +47,6 @@ namespace UnityEngine
 			return a;
 		}
 
-		public static void SetJoystickNames(params string[] names) { Input.joysticks = names; }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 
 		/// <summary>Runs one frame with these keys held: input, Update, coroutines, LateUpdate,
