@@ -511,9 +511,12 @@ public class obj_unit : MonoBehaviour
 		//
 		float lineA = (tform.position.x - damager.transform.position.x) * 3;
 		float lineB = tform.position.y - damager.transform.position.y;
-		// If the damager is at the same position, lineC is 0 and the direction below divides by
-		// zero.
 		float lineC = Mathf.Sqrt((lineA) * (lineA) + (lineB) * (lineB));
+		// A damager at the same position gives no direction, so no push.
+		if(lineC == 0)
+		{
+			lineC = 1;
+		}
 		//
 		float thisLift = 0;
 

@@ -84,6 +84,28 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void AHitFromTheVictimsOwnSpotPushesItNowhere()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		Transform hero = main.player_heroes[0].transform;
+		Steer(game, "door_top", 100, 0);
+		Transform enemy;
+		Units(main.get_current_room_obj(), hero, out enemy);
+		obj_unit unit = enemy.GetComponent<obj_unit>();
+		float hp = unit.UNIT_HP;
+		// Held by the wall, the hero does not step forward: his hit box hits on his own spot,
+		// where the enemy stands too.
+		game.Run("right*300");
+		enemy.position = hero.position;
+		game.Run("s", "30");
+		Assert.True(unit.UNIT_HP < hp);
+		Assert.Equal(hero.position.x, enemy.position.x);
+		Assert.Equal(hero.position.y, enemy.position.y);
+	}
+
+	[Fact]
 	public void DestructiblesBreakAndDropPowerupsThatTheHeroCollects()
 	{
 		Game game = Play.New();
