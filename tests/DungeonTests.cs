@@ -151,6 +151,37 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void TwoHeroesStayInTheRoomWhenTheSecondWalksIntoItsClosedDoor()
+	{
+		Game game = Play.New();
+		game.ToMainMenu();
+		game.CreateHero();
+		// Player 2 joins with his gamepad and creates the Knight "2"; both start.
+		Pad(game, "button 0", "v=-1", "button 0", "button 0", "h=1", "button 0", "v=-1", "v=-1", "v=-1", "v=-1", "button 0");
+		game.Press("s", "s");
+		Pad(game, "button 0");
+		s2df_main_cam main = Camera.main.GetComponent<s2df_main_cam>();
+		Steer(game, "door_top", 100, 0);
+		GameObject room = main.get_current_room_obj();
+		Assert.True(Find(room, "door_bottom").GetComponent<door>().blocker.activeSelf);
+		Assert.True(main.player_heroes[1].activeSelf);
+		// The co-op entry puts the second hero's feet a little into the door's blocker: walking on
+		// down, he is held there.
+		game.Run("joystick 1 axis v=-1", "60", "joystick 1 axis v=0");
+		Assert.Equal(room, main.get_current_room_obj());
+	}
+
+	/// <summary>Player 2's gamepad: a button, or a stick pushed for a frame ("v=-1": down).</summary>
+	static void Pad(Game game, params string[] moves)
+	{
+		foreach(string m in moves)
+		{
+			if(m.Contains("="))	game.Run("joystick 1 axis " + m, "1", "joystick 1 axis " + m.Split('=')[0] + "=0", "10");
+			else	game.Press("joystick 1 " + m);
+		}
+	}
+
+	[Fact]
 	public void PooledEnemyTakenAgainKeepsOneSetOfZones()
 	{
 		Game game = Play.New();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics step (Unity 4.3, Box2D rules), top-down and without gravity:
 // the scripts zero gravityScale on every body they move and simulate height themselves. Each
-// step moves the bodies by velocity, stops dynamic bodies at solid colliders, then sends
+// step moves the bodies by velocity, stops dynamic bodies at solid colliders, pushes them out of
+// solid colliders they overlap, then sends
 // OnTriggerEnter2D/Stay2D/Exit2D. Colliders are axis-aligned boxes and circles in world space
 // (position, lossy scale; no rotation). A collider belongs to the Rigidbody2D on its object or
 // nearest ancestor (none: static). Two colliders touch only if they belong to different bodies,
@@ -74,7 +75,11 @@ namespace UnityEngine
 					present.Add(col);
 				}
 			}
-			foreach (Rigidbody2D rb in bodies) Move(rb, dt, shapes);
+			foreach (Rigidbody2D rb in bodies)
+			{
+				Move(rb, dt, shapes);
+				PushOut(rb, shapes);
+			}
 
 			List<Pair> now = new List<Pair>();
 			HashSet<Pair> nowSet = new HashSet<Pair>();
@@ -229,6 +234,26 @@ namespace UnityEngine
 					if (gap >= -Slop && gap < far) far = Math.Max(gap, 0f);
 				}
 			return far == Math.Abs(d) ? d : Math.Sign(d) * far;
+		}
+
+		/// <summary>Pushes a dynamic body out of each solid collider that one of its solid colliders
+		/// overlaps deeper than Slop, the shortest way along x or y (a circle by its bounds).</summary>
+		static void PushOut(Rigidbody2D rb, List<Shape> shapes)
+		{
+			if (rb.isKinematic) return;
+			foreach (Shape a in shapes)
+			{
+				if (a.trigger || !ReferenceEquals(a.body, rb)) continue;
+				foreach (Shape b in shapes)
+				{
+					if (b.trigger || ReferenceEquals(b.body, rb) || ignored[a.go.layer, b.go.layer] || !Touch(a, b, 0f, 0f)) continue;
+					float dx = a.x - b.x, dy = a.y - b.y;
+					float px = a.hx + b.hx - Math.Abs(dx), py = a.hy + b.hy - Math.Abs(dy);
+					if (Math.Min(px, py) <= Slop) continue;
+					if (px < py) Shift(rb, dx < 0f ? -px : px, 0f, shapes);
+					else Shift(rb, 0f, dy < 0f ? -py : py, shapes);
+				}
+			}
 		}
 
 		static void Shift(Rigidbody2D rb, float dx, float dy, List<Shape> shapes)
