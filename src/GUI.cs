@@ -1542,7 +1542,7 @@ public class GUI : MonoBehaviour {
 		List<string> saveIt = new List<string>();	//to parse
 		string displayStr = "- Choose Name -\n\nWelcome, new hero!\nWhat is your name?\n\n";
 		displayStr += newNameGetDisplayName(i)+"\n\n";
-		displayStr += "[[1]]   [[2]]   [[3]]  [[4]]  [[5]]  [[6]]  [[7]]   [[8]]  [[9]]  [[o]]\n";
+		displayStr += "[[1]]   [[2]]   [[3]]  [[4]]  [[5]]  [[6]]  [[7]]   [[8]]  [[9]]  [[0]]\n";
 		displayStr += "[[q]]  [[w]]  [[e]]  [[r]]  [[t]]  [[y]]   [[u]]   [[i]]  [[o]]  [[p]]\n";
 		displayStr += "[[a]]  [[s]]   [[d]]  [[f]]  [[g]]  [[h]]   [[j]]   [[k]]  [[l]]   <color=#00000000>-</color>\n";
 		displayStr += "[[z]]  [[x]]   [[c]]  [[v]]  [[b]]  [[n]]  [[m]]  [[-]]  [[_]]   <color=#00000000>-</color>\n\n";
@@ -1963,9 +1963,9 @@ public class GUI : MonoBehaviour {
 			displayStr += xbya[i][0]+" Dmg: "+tagVal+FormatFloat(dmgM)+tagColorClose+"\n";
 			displayStr += xbya[i][1]+" Dmg: "+tagVal+FormatFloat(dmgR)+tagColorClose+"\n";
 			displayStr += xbya[i][2]+" Dmg: "+tagVal+FormatFloat(dmgX)+tagColorClose+"\n";
-			displayStr += xbya[i][0]+" CD: "+tagVal+FormatFloat(cdM)+tagColorClose+" sec\n";
-			displayStr += xbya[i][1]+" CD: "+tagVal+FormatFloat(cdR)+tagColorClose+" sec\n";
-			displayStr += xbya[i][2]+" CD: "+tagVal+FormatFloat(cdP)+tagColorClose+" sec\n";
+			displayStr += xbya[i][0]+" CD: "+tagVal+FormatFloat(cdP)+tagColorClose+" sec\n";
+			displayStr += xbya[i][1]+" CD: "+tagVal+FormatFloat(cdM)+tagColorClose+" sec\n";
+			displayStr += xbya[i][2]+" CD: "+tagVal+FormatFloat(cdR)+tagColorClose+" sec\n";
 			if(cc >= items.capCC)	displayStr += "Crit. Chance: "+tagEqu+FormatFloat(items.capCC)+"%"+tagColorClose+"\n";
 			else					displayStr += "Crit. Chance: "+tagVal+FormatFloat(cc)+"%"+tagColorClose+"\n";
 			if(asp >= items.capAS+100)	displayStr += "Attack Speed: "+tagEqu+FormatFloat(items.capAS+100)+"%"+tagColorClose+"\n";

@@ -102,11 +102,17 @@ public class Game
 	}
 
 	/// <summary>
-	/// The visible texts, top to bottom, colour tags stripped; text shadows left out.
+	/// The picture on the full-screen image while it is seen, then the visible texts, top to
+	/// bottom, colour tags stripped; text shadows and fully transparent text left out.
 	/// </summary>
 	public string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
+		SpriteRenderer image = cam.GetComponent<GUI>().objFullscreenImage.GetComponent<SpriteRenderer>();
+		if(image.gameObject.activeSelf && image.sprite != null && image.color.a > 0f)
+		{
+			sb.Append("[picture ").Append(image.sprite.name).Append("]\n");
+		}
 		foreach(GUIText t in Engine.VisibleTexts())
 		{
 			if(t.gameObject.name.EndsWith("_shadow"))	continue;
@@ -117,12 +123,13 @@ public class Game
 	}
 
 	/// <summary>
-	/// Drops the rich text tags; the menu's cursor colour becomes "&gt;" before and "&lt;" after
-	/// the selected entry, so a reader sees it.
+	/// Drops the rich text tags and the text in a fully transparent colour; the menu's cursor
+	/// colour becomes "&gt;" before and "&lt;" after the selected entry, so a reader sees it.
 	/// </summary>
 	static string Strip(string text)
 	{
 		Stack<bool> open = new Stack<bool>();
+		text = Regex.Replace(text, "<color=#[0-9a-fA-F]{6}00>[^<]*</color>", string.Empty);
 		return Regex.Replace(text, "<(/?)(color|b|i|size)(=[^>]*)?>", m =>
 		{
 			if(m.Groups[1].Value.Length == 0)

@@ -123,6 +123,16 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void CharacterOverviewShowsEachButtonsOwnCooldown()
+	{
+		Game game = Play.New();
+		game.ToMainMenu();
+		game.CreateHero();
+		// a: Sky Slash (skill 0, 4 s), d: Sword Blast (6 s), w: Shield Dash (8 s).
+		Assert.Contains("[A] CD: 4.0 sec\n[D] CD: 6.0 sec\n[W] CD: 8.0 sec\n", game.Press("s", "down", "s"));
+	}
+
+	[Fact]
 	public void InventoryEquipsAndSellsItems()
 	{
 		Game game = Play.New();

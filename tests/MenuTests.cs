@@ -19,13 +19,9 @@ public class MenuTests
 	{
 		Game game = Play.New();
 		game.ToMainMenu();
-		SpriteRenderer page = game.Get<GUI>().objFullscreenImage.GetComponent<SpriteRenderer>();
-		game.Press("down", "s");
-		Assert.Equal("image19", page.sprite.name);
-		game.Press("right");
-		Assert.Equal("image20", page.sprite.name);
-		game.Press("left", "left");
-		Assert.Equal("image22", page.sprite.name);
+		Assert.EndsWith("[picture image19]\n", game.Press("down", "s"));
+		Assert.EndsWith("[picture image20]\n", game.Press("right"));
+		Assert.EndsWith("[picture image22]\n", game.Press("left", "left"));
 		Assert.Contains("[ >How to play< ]", game.Press("s"));
 	}
 }
