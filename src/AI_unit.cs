@@ -423,7 +423,11 @@ public class AI_unit : MonoBehaviour
 			skillGroupName[i]		= AllSkills.s[thisSkillName].groupName;
 			
 			if(AllSkills.s[thisSkillName].events.Length <= 0)
+			{
+				zones	.Add(null);
+				zoneTargets.Add(new List<GameObject>());
 				continue;
+			}
 				
 			bool foundFirstEvent	= false;
 			for(int e=0; e<AllSkills.s[thisSkillName].events.Length; ++e)

@@ -94,13 +94,13 @@ public class AnimationController : MonoBehaviour {
 			mySprite = gameObject;
 		} else {
 			// The last child tagged "sprite" wins; if none is tagged, mySprite stays null and the
-			// next line throws.
+			// animation stays inactive.
 			foreach(Transform child in tform) {
 				if (child.tag != "sprite") continue;
 				mySprite = child.gameObject;
 			} // for each child
 		} // else no SpriteRenderer on this gameObject
-		GC_spriteRen = mySprite.GetComponent<SpriteRenderer>();
+		if (mySprite != null) GC_spriteRen = mySprite.GetComponent<SpriteRenderer>();
 		if (GC_Anis && mySprite != null) {
 			aniScript = true;
 			defaultAni = GC_Anis.defaultAni;
@@ -144,7 +144,7 @@ public class AnimationController : MonoBehaviour {
 		air_z = 0f;
 		Vector3 v = new Vector3(tform.position.x, tform.position.y, tform.position.z);
 		// Snaps the sprite back onto the object so no leftover jump height shows after a reset.
-		mySprite.transform.position = v;
+		if (mySprite != null) mySprite.transform.position = v;
 
 		isMoving = false;
 		lastMoving = false;
@@ -174,9 +174,11 @@ public class AnimationController : MonoBehaviour {
 
 		// Missing animations fall back: "ad"/"au" go to defaultAtt, "spell" and "throw" stand in
 		// for each other, "ulti" may use either, anything else goes to defaultAtt. If defaultAtt
-		// is missing too, this recurses without end.
+		// is missing too, nothing is played.
 		if (!FindAni(newAni)) {
-			if (newAni == "ad" || newAni == "au") {
+			if (newAni == defaultAtt) {
+				return;
+			} else if (newAni == "ad" || newAni == "au") {
 				PlayAni(defaultAtt, newNextAni);
 				return;
 			} else if (newAni == "spell") {

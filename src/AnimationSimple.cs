@@ -40,8 +40,10 @@ public class AnimationSimple : MonoBehaviour {
 				mySprite = child.gameObject;
 			} // for each child
 		} // else no SpriteRenderer on this gameObject
-		GC_spriteRen = mySprite.GetComponent<SpriteRenderer>();
-		mySpriteScale = mySprite.transform.localScale;
+		if (mySprite != null) {
+			GC_spriteRen = mySprite.GetComponent<SpriteRenderer>();
+			mySpriteScale = mySprite.transform.localScale;
+		}
 
 		objScale = transform.localScale;
 		ini_done = true;

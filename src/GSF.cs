@@ -362,7 +362,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 			BoxCollider2D parentC = (BoxCollider2D)parent_obj.GetComponent<BoxCollider2D>();
 			if(parentC) {
 				BoxCollider2D clonC = (BoxCollider2D)clon.GetComponent<BoxCollider2D>();
-				clonC.size = clonC.size;
+				clonC.size = parentC.size;
 			}
         }
 		return clon;

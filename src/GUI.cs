@@ -297,9 +297,9 @@ public class GUI : MonoBehaviour {
 			if(i==babo)	GC_main.dungeon_level = -1;	//reset global dungeon control
 			GC_main.UpdateSaveFiles();
 			// With no save files there is nothing to load, so the player goes straight to class
-			// choice and Back leads to mode choice (8).
+			// choice and Back leads to mode choice (8), or for any other player out of the game (0).
 			if(GC_main.saveFiles == null || GC_main.saveFiles.Count <= 0){
-				changeState(i, 28, 8);	//if no heros -> create hero, going back goes to mode choice
+				changeState(i, 28, i==babo ? 8 : 0);	//if no heros -> create hero, going back goes to mode choice
 				return;
 			}
 			List<List<string>> ns = new List<List<string>>();
@@ -538,8 +538,12 @@ public class GUI : MonoBehaviour {
 		int atSt = atGUI[i];
 		GC_main.PlaySound(8);
 		GC_main.StopSound(9);	//stop item jingle
-		// A back target stored by changeState wins over all the per-state rules below.
-		if(goBackToState[i] >= 0)	changeState(i, goBackToState[i]);
+		// A back target stored by changeState wins over all the per-state rules below. Going back
+		// to the start screen (0) leaves the game, as Back on state 9 does.
+		if(goBackToState[i] >= 0){
+			if(goBackToState[i] == 0)	GC_main.player_active[i] = false;
+			changeState(i, goBackToState[i]);
+		}
 		else if (atSt == 9){	//something went wrong, load/create hero; this hero leave game
 			// When babo backs out of load/create, everyone returns to the mode choice. Any other
 			// player backing out leaves the game.

@@ -758,9 +758,9 @@ public class DeathSpawn : MonoBehaviour {
 		// The sound plays even when the arrays are empty or no shot is created.
 		GC_main.PlaySound(shotSound);
 
-		// The count is the shorter of shotPrefab and shotAngle, but shotOffset is read at the same
-		// index. Keep all three arrays the same length when editing them in the Inspector.
-		int length = Mathf.Min(shotPrefab.Length, shotAngle.Length);
+		// The count is the shortest of shotPrefab, shotAngle and shotOffset, which are read at the
+		// same index.
+		int length = Mathf.Min(shotPrefab.Length, Mathf.Min(shotAngle.Length, shotOffset.Length));
 
 		if(length > 0){
 			for(int i = 0; i < length; i++){

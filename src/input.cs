@@ -457,12 +457,9 @@ public class input : MonoBehaviour {
 		if ( IsInputPause(p_num)) return false;
 		
 		// KEYBOARD?
-		if ( p_has_kb[p_num] ){
-			// During UI pause the keyboard START keys stay silent, so return and escape act only
-			// as X and O there. The gamepad start button still works.
-			if ( GC_main.UI_pause ){
-				return false;
-			}
+		// During UI pause the keyboard START keys stay silent, so return and escape act only
+		// as X and O there. The gamepad start button still works.
+		if ( p_has_kb[p_num] && !GC_main.UI_pause ){
 			if ( Input.GetKeyDown("return") ) return true;
 			if ( Input.GetKeyDown("enter") ) return true;
 			if ( Input.GetKeyDown("escape") ) return true;

@@ -322,9 +322,7 @@ public class obj : MonoBehaviour {
 		else if ( GC_unit && effectRenderer ){
 			effectRenderer.color = GC_unit.death_color;
 		}
-		else {
-			// Without a renderer on the effect, this branch throws on the color assignment if a
-			// sprite child exists.
+		else if ( effectRenderer ){
 			foreach( Transform child in tform ){
 				if ( child.tag != "sprite" ){
 					continue;
@@ -365,7 +363,7 @@ public class obj : MonoBehaviour {
 		else if ( GC_unit && effectRenderer ){
 			effectRenderer.color = GC_unit.death_color;
 		}
-		else {
+		else if ( effectRenderer ){
 			foreach( Transform child in tform ){
 				if ( child.tag != "sprite" ){
 					continue;

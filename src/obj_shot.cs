@@ -271,9 +271,9 @@ public class obj_shot : MonoBehaviour {
 		// Total vertical speed is held within plus or minus twice speed, so falls cannot
 		// accelerate without limit.
 		if ( (SHOT_grav_y + SHOT_move_y) < (-2*speed)){
-			SHOT_grav_y = -2*speed;
+			SHOT_grav_y = -2*speed - SHOT_move_y;
 		}else if ( (SHOT_grav_y + SHOT_move_y) > (2*speed)){
-			SHOT_grav_y = 2*speed;
+			SHOT_grav_y = 2*speed - SHOT_move_y;
 		}
 	}//CalcGravity
 }//class

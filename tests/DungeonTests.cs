@@ -55,6 +55,26 @@ public class DungeonTests
 		Assert.True(hero.position.x < 81f);
 		game.Run("60", "e", "2");
 		Assert.Equal(0.5f, hero.GetComponent<obj_unit>().buffBonus.damageTaken);
+
+		// A shot thrown up under heavy gravity falls at twice its speed, no faster.
+		obj_shot shot = GSF.createShot(hero.gameObject, "shot_sky_slash", hero.position.x, hero.position.y, 90, new Vector3(1, 1, 1), 0, false).GetComponent<obj_shot>();
+		shot.SHOT_Gravity = 10000;
+		game.Run("3");
+		Assert.Equal(-2 * shot.speed, shot.rigidbody2D.velocity.y, 3);
+	}
+
+	[Fact]
+	public void AnimationsMissingTheirDefaultAttackOrTheirSpritePlayNothingAndGoOn()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		Animations anis = Camera.main.GetComponent<s2df_main_cam>().player_heroes[0].GetComponent<Animations>();
+		anis.Anis = System.Array.FindAll(anis.Anis, a => a.name != anis.defaultAtt);
+		game.Run("s", "30");
+		GameObject plain = new GameObject("plain");
+		plain.AddComponent<Animations>();
+		plain.AddComponent<AnimationController>();
+		game.Run("1");
 	}
 
 	[Fact]
@@ -182,7 +202,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void PooledEnemyTakenAgainKeepsOneSetOfZones()
+	public void PooledEnemyTakenAgainKeepsOneSetOfZonesInItsSkillsSlots()
 	{
 		Game game = Play.New();
 		game.ToDungeon();
@@ -197,6 +217,19 @@ public class DungeonTests
 		enemy.GetComponent<AI_unit>().change_room();
 		game.Run("1");
 		Assert.Equal(zones, Count(enemy.gameObject, "zone"));
+
+		// A skill with no events keeps its slot, so the basic attack's zone stays last; the danger
+		// zone takes the unit's box.
+		enemy.GetComponent<obj_unit>().skillName = new string[]{ "flinch" };
+		enemy.GetComponent<AI_unit>().ResetZones();
+		game.Run("1");
+		foreach(Transform t in enemy)
+		{
+			Zone zone = t.GetComponent<Zone>();
+			if(!zone)	continue;
+			if(zone.dangerZone)	Assert.Equal(enemy.GetComponent<BoxCollider2D>().size, t.GetComponent<BoxCollider2D>().size);
+			else	Assert.Equal(1, zone.index);
+		}
 	}
 
 	[Fact]

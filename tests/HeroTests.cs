@@ -170,6 +170,28 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void TheGamepadsStartButtonSendsTheName()
+	{
+		Game game = Play.New();
+		game.ToMainMenu();
+		game.Press("s", "s", "s");
+		Assert.Contains("- Choose Dungeon -", game.Press("joystick 4 button 7"));
+	}
+
+	[Fact]
+	public void AJoiningPlayerWithNoSavesBacksOutOfTheClassChoiceAlone()
+	{
+		Game game = Play.New();
+		game.ToMainMenu();
+		Assert.Contains("X: Sky Slash", game.Press("s", "joystick 1 button 0"));
+		string back = game.Press("joystick 1 button 1");
+		Assert.Contains("- New Hero -", back);
+		Assert.Contains("Press A", back);
+		Assert.DoesNotContain("- Main Menu -", back);
+		Assert.False(game.Get<s2df_main_cam>().player_active[1]);
+	}
+
+	[Fact]
 	public void AGamepadPlayerJoinsAndGoesThroughTheHeroScreens()
 	{
 		Game game = Play.New();
