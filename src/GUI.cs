@@ -284,9 +284,12 @@ public class GUI : MonoBehaviour {
 			GC_main.PlayMusic(1);	//restart music
 			for(int n=0;n<4;n++){
 				GC_main.heroNames[n] = string.Empty;	//delete hero names
-				// Choosing the mode belongs to babo, so every other player is moved to the empty
-				// state.
-				if(n!=babo)	changeState(n, 3);
+				// Choosing the mode belongs to babo, so every other player leaves the game and is
+				// moved to the empty state.
+				if(n!=babo){
+					GC_main.player_active[n] = false;
+					changeState(n, 3);
+				}
 			}
 			GC_main.dungeon_level = -1;	//reset global dungeon control
 			List<List<string>> ns = GC_version.GetContentChooseMode(i);
@@ -514,9 +517,12 @@ public class GUI : MonoBehaviour {
 		}else if(atSt == 24){	//shop before next dungeon stage
 			EvStageClearPrepare(i);
 		}else if(atSt == 25){	//dungeon accomplished
-			//back to shop
+			//back to shop; a dead hardcore hero cannot go on, as in LeaveDungeon
 			for(int n=0;n<4;n++){
-				if(n==babo){
+				obj_player pl = GC_main.player_active[n] ? GC_main.player_heroes[n].GetComponent<obj_player>() : null;
+				if(pl && pl.isHardcore && pl.numDeaths > 0){
+					changeState(n, 27);	//to load hero
+				}else if(n==babo){
 					changeState(n, 11);	//to dungeon select
 				}else if(GC_main.player_active[n]){
 					changeState(n, 12);	//to upgrade before dungeon (or first stage)

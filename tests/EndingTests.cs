@@ -79,6 +79,22 @@ public class EndingTests
 		Assert.Contains("Best Time: " + time + "\nBest Evasion: 100%", game.Screen());
 	}
 
+	[Fact]
+	public void AfterTheDungeonADeadHardcoreHeroGoesToTheLoadScreen()
+	{
+		Game game = Play.New();
+		game.ToDungeon();
+		s2df_main_cam main = game.Get<s2df_main_cam>();
+		main.atDungeonStage = 2;
+		ClearBossRoom(game);
+		EnterPortal(game);
+		// As for a hardcore hero who died while his partner cleared the dungeon.
+		obj_player hero = main.player_heroes[0].GetComponent<obj_player>();
+		hero.isHardcore = true;
+		hero.numDeaths = 1;
+		Assert.Contains("- Load Hero -", game.Press("s"));
+	}
+
 	/// <summary>
 	/// Through the two doors right of the first map's start room into its boss room, by the
 	/// game's room change; two frames let the boss set itself up.

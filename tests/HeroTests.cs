@@ -192,6 +192,17 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void APlayerSentAwayWhenTheLeaderBacksOutIsNotWaitedForAtTheStart()
+	{
+		Game game = Play.New();
+		game.ToMainMenu();
+		game.Press("s", "joystick 1 button 0", "d");
+		game.CreateHero();
+		game.Press("s", "s");
+		Assert.False(game.Get<s2df_main_cam>().UI_pause);
+	}
+
+	[Fact]
 	public void AGamepadPlayerJoinsAndGoesThroughTheHeroScreens()
 	{
 		Game game = Play.New();
