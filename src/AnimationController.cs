@@ -100,8 +100,8 @@ public class AnimationController : MonoBehaviour {
 				mySprite = child.gameObject;
 			} // for each child
 		} // else no SpriteRenderer on this gameObject
-		if (mySprite != null) GC_spriteRen = mySprite.GetComponent<SpriteRenderer>();
 		if (GC_Anis && mySprite != null) {
+			GC_spriteRen = mySprite.GetComponent<SpriteRenderer>();
 			aniScript = true;
 			defaultAni = GC_Anis.defaultAni;
 			defaultAtt = GC_Anis.defaultAtt;
