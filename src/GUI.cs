@@ -464,8 +464,7 @@ public class GUI : MonoBehaviour {
 		setActiveIngame(i, false);	//hide ingame hud (for menu items)
 	}
 	public void changeState(int i, int s){
-		int def = -1;
-		changeState(i, s, def);
+		changeState(i, s, -1);
 	}
 	//button inputs
 	public void input_okay(int i){
@@ -1248,7 +1247,7 @@ public class GUI : MonoBehaviour {
 		/// </summary>
 		private void EvBlacksmith(int i){
 			int atA = GetSelNum(i);
-			int atY = atContent[i].x;
+			int atX = atContent[i].x;
 			if(atA == 1){	//back screen
 				input_back(i);
 				return;
@@ -1257,22 +1256,22 @@ public class GUI : MonoBehaviour {
 			Item[] it = pl.eq_items;
 			bool succesfullBuy = false;
 			// The page after the last equipment slot is inventory expansion.
-			if(atY < 0 || atY >= it.Length){	//failsave and choice of extension
+			if(atX < 0 || atX >= it.Length){	//failsave and choice of extension
 				if(pl.invSlots >= items.invHardCap){
 					input_back(i);
 					return;
 				}
 				succesfullBuy = pl.TryUpgradeInv();
 			}else{
-				if(it[atY] == null || it[atY].type < 0){
+				if(it[atX] == null || it[atX].type < 0){
 					input_back(i);
 					return;
 				}
-				if(it[atY].durability <= 0){
+				if(it[atX].durability <= 0){
 					input_back(i);
 					return;
 				}
-				succesfullBuy = pl.TryUpgradeEquip(atY);	//pay for item etc.
+				succesfullBuy = pl.TryUpgradeEquip(atX);	//pay for item etc.
 			}
 			//update screen
 			if(succesfullBuy){
@@ -1367,8 +1366,7 @@ public class GUI : MonoBehaviour {
 		List<List<Item>> inv = pl.inventory;
 		int invTypes = Mathf.Min(items.itemTypeName.Length, inv.Count);
 		if(invTypes <= 0){
-			string error = "[Error]";
-			saveIt.Add(error);
+			saveIt.Add("[Error]");
 			save.Add(saveIt);
 			return save;
 		}
@@ -1437,7 +1435,7 @@ public class GUI : MonoBehaviour {
 		obj_player pl = GC_main.player_heroes[i].GetComponent<obj_player>();
 		Item[] it = pl.eq_items;
 		// One page per equipment slot plus a final page for buying inventory slots, which
-		// EvBlacksmith recognises by atY == it.Length.
+		// EvBlacksmith recognises by atX == it.Length.
 		for(int n=0;n<it.Length+1;n++){
 			string displayStr = PlayerTag(i)+"- Blacksmith -\n"+TextInfoGold(i)+"\n\n\n\n\n\n\nUpgrade:\n";
 			if(n < it.Length){
@@ -1751,11 +1749,11 @@ public class GUI : MonoBehaviour {
 		private void EvPVPTeams(int i){	//only babo can do that
 			if(i != babo)	return;
 			int atA = GetSelNum(i);
-			int max2vs2 = 4;
-			int valOkay = 21;
+			int botColumn = 4;
+			int valBack = 21;
 			if(GC_pvp.pvpMode == 1){
-				max2vs2 = 2;
-				valOkay = 7;
+				botColumn = 2;
+				valBack = 7;
 			}
 			bool isOkay = true;
 			// SetForceControl receives 2 entries in 1 vs 1 and 4 otherwise. On rejection, the
@@ -1766,14 +1764,14 @@ public class GUI : MonoBehaviour {
 				}else{
 					if(!GC_pvp.SetForceControl(new int[]{ pvpForceControl[0], pvpForceControl[1], pvpForceControl[2], pvpForceControl[3] })) isOkay = false;
 				}
-			}else if(atA == valOkay){
+			}else if(atA == valBack){
 				input_back(i);
 				return;
 			}else{
-				// The column picks the player. The last column (index max2vs2) is Bot and is
+				// The column picks the player. The last column (index botColumn) is Bot and is
 				// stored as -1.
 				int playerChoice = atSelection[i].x;
-				if(playerChoice >= max2vs2)	playerChoice = -1; //last position is Bot(-1)
+				if(playerChoice >= botColumn)	playerChoice = -1; //last position is Bot(-1)
 				// Row 0 holds Okay, so team rows start at cursor row 1. For example, row 3, column
 				// 1 sets pvpForceControl[2] = 1 (player 2).
 				int pFCpos = atSelection[i].y-1;
@@ -1947,9 +1945,9 @@ public class GUI : MonoBehaviour {
 			float dmgR =		pl.GetSkillDamage(1);
 			float dmgX =		pl.GetSkillDamage(2);
 			// Cooldown after reduction. For example, a 20% reduction on a 4 s base gives 3.2 s.
-			float cdP = ((100f-pl.statCR4)/100f)*unit.baseCD[0];	//get each cool down for skill CDR, if possible
-			float cdM = ((100f-pl.statCRO)/100f)*unit.baseCD[1];
-			float cdR = ((100f-pl.statCR3)/100f)*unit.baseCD[2];
+			float cdM = ((100f-pl.statCR4)/100f)*unit.baseCD[0];	//get each cool down for skill CDR, if possible
+			float cdR = ((100f-pl.statCRO)/100f)*unit.baseCD[1];
+			float cdX = ((100f-pl.statCR3)/100f)*unit.baseCD[2];
 			float asp = 100+pl.statAS;
 			float ms =	100+pl.statMS;
 			float cc =	pl.statCC;
@@ -1964,25 +1962,25 @@ public class GUI : MonoBehaviour {
 			else											defDmgPerc = tagVal+FormatFloat(defPerc*100)+"%"+tagColorClose;
 			// Heal above maxHealPerRoomPerc of max HP is shown in the capped colour.
 			string lkDmgPerc = lk > hp*GSF.maxHealPerRoomPerc ? tagEqu+FormatFloat(lk)+tagColorClose : tagVal+FormatFloat(lk)+tagColorClose;
-			float threat = pl.GetDefRating();
-			float tough = pl.GetOffRating();
+			float defRating = pl.GetDefRating();
+			float offRating = pl.GetOffRating();
 			
 			string displayStr = "Level: "+tagGold+unit.unit_level+tagColorClose+"\n\n";
-			displayStr += "Att. Rating: "+tagVal+FormatFloat(tough)+tagColorClose+"\n";
+			displayStr += "Att. Rating: "+tagVal+FormatFloat(offRating)+tagColorClose+"\n";
 			displayStr += xbya[i][3]+" Dmg: "+tagVal+FormatFloat(dmgP)+tagColorClose+"\n";
 			displayStr += xbya[i][0]+" Dmg: "+tagVal+FormatFloat(dmgM)+tagColorClose+"\n";
 			displayStr += xbya[i][1]+" Dmg: "+tagVal+FormatFloat(dmgR)+tagColorClose+"\n";
 			displayStr += xbya[i][2]+" Dmg: "+tagVal+FormatFloat(dmgX)+tagColorClose+"\n";
-			displayStr += xbya[i][0]+" CD: "+tagVal+FormatFloat(cdP)+tagColorClose+" sec\n";
-			displayStr += xbya[i][1]+" CD: "+tagVal+FormatFloat(cdM)+tagColorClose+" sec\n";
-			displayStr += xbya[i][2]+" CD: "+tagVal+FormatFloat(cdR)+tagColorClose+" sec\n";
+			displayStr += xbya[i][0]+" CD: "+tagVal+FormatFloat(cdM)+tagColorClose+" sec\n";
+			displayStr += xbya[i][1]+" CD: "+tagVal+FormatFloat(cdR)+tagColorClose+" sec\n";
+			displayStr += xbya[i][2]+" CD: "+tagVal+FormatFloat(cdX)+tagColorClose+" sec\n";
 			if(cc >= items.capCC)	displayStr += "Crit. Chance: "+tagEqu+FormatFloat(items.capCC)+"%"+tagColorClose+"\n";
 			else					displayStr += "Crit. Chance: "+tagVal+FormatFloat(cc)+"%"+tagColorClose+"\n";
 			if(asp >= items.capAS+100)	displayStr += "Attack Speed: "+tagEqu+FormatFloat(items.capAS+100)+"%"+tagColorClose+"\n";
 			else						displayStr += "Attack Speed: "+tagVal+FormatFloat(asp)+"%"+tagColorClose+"\n";
 			
 			displayStr += "\n";
-			displayStr += "Def. Rating: "+tagVal+FormatFloat(threat)+tagColorClose+"\n";
+			displayStr += "Def. Rating: "+tagVal+FormatFloat(defRating)+tagColorClose+"\n";
 			displayStr += "HP: "+tagVal+FormatFloat(hp)+tagColorClose+"\n";
 			displayStr += "Defense: "+tagVal+FormatFloat(def)+tagColorClose+"\n";
 			displayStr += "Def. Reduction: "+defDmgPerc+"\n";
@@ -2052,38 +2050,38 @@ public class GUI : MonoBehaviour {
 	private string GetItemStats(Item it, int pnum){
 		string str = string.Empty;
 		if(it == null || it.type < 0)	return "[empty]\n";
-		int diff = Mathf.Min(it.values.Count, it.valueMulti.Count);
-		if(diff > 0){
-			for(int j=0;j<diff;j++){
-				int name = it.values[j];
-				float stat = items.GetItemSingleBonus(name, it.valueMulti[j], it.quality, diff);
-				string start = FormatFloat(stat);
-				if(stat < 0f)	start = "-"+start;
-				else			start = "+"+start;
-				if(name == 0) str += "All Dmg: "+tagVal+start+tagColorClose;
-				else if(name == 1) str += "All Dmg: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 2) str += "Skill Dmg: "+tagVal+start+tagColorClose;
-				else if(name == 3) str += "Skill Dmg: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 4) str += xbya[pnum][0]+" Dmg: "+tagVal+start+tagColorClose;
-				else if(name == 5) str += xbya[pnum][2]+" Dmg: "+tagVal+start+tagColorClose;
-				else if(name == 6) str += xbya[pnum][1]+" Dmg: "+tagVal+start+tagColorClose;
-				else if(name == 7) str += "CD Reduction: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 8) str += xbya[pnum][0]+" CD Red.: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 9) str += xbya[pnum][2]+" CD Red.: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 10) str += xbya[pnum][1]+" CD Red.: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 11) str += xbya[pnum][0]+" Dmg: "+tagVal+start+tagColorClose+" & CDR";
-				else if(name == 12) str += xbya[pnum][2]+" Dmg: "+tagVal+start+tagColorClose+" & CDR";
-				else if(name == 13) str += xbya[pnum][1]+" Dmg: "+tagVal+start+tagColorClose+" & CDR";
-				else if(name == 14) str += "Crit. Chance: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 15) str += "Att. Speed: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 16) str += "Defense: "+tagVal+start+tagColorClose;
-				else if(name == 17) str += "Defense: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 18) str += "HP: "+tagVal+start+tagColorClose;
-				else if(name == 19) str += "HP: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 20) str += "Heal per Room: "+tagVal+start+tagColorClose;
-				else if(name == 21) str += "Heal per Room: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 22) str += "Guard Chance: "+tagVal+start+"%"+tagColorClose;
-				else if(name == 23) str += "Move Speed: "+tagVal+start+"%"+tagColorClose;
+		int numStats = Mathf.Min(it.values.Count, it.valueMulti.Count);
+		if(numStats > 0){
+			for(int j=0;j<numStats;j++){
+				int statType = it.values[j];
+				float stat = items.GetItemSingleBonus(statType, it.valueMulti[j], it.quality, numStats);
+				string statStr = FormatFloat(stat);
+				if(stat < 0f)	statStr = "-"+statStr;
+				else			statStr = "+"+statStr;
+				if(statType == 0) str += "All Dmg: "+tagVal+statStr+tagColorClose;
+				else if(statType == 1) str += "All Dmg: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 2) str += "Skill Dmg: "+tagVal+statStr+tagColorClose;
+				else if(statType == 3) str += "Skill Dmg: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 4) str += xbya[pnum][0]+" Dmg: "+tagVal+statStr+tagColorClose;
+				else if(statType == 5) str += xbya[pnum][2]+" Dmg: "+tagVal+statStr+tagColorClose;
+				else if(statType == 6) str += xbya[pnum][1]+" Dmg: "+tagVal+statStr+tagColorClose;
+				else if(statType == 7) str += "CD Reduction: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 8) str += xbya[pnum][0]+" CD Red.: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 9) str += xbya[pnum][2]+" CD Red.: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 10) str += xbya[pnum][1]+" CD Red.: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 11) str += xbya[pnum][0]+" Dmg: "+tagVal+statStr+tagColorClose+" & CDR";
+				else if(statType == 12) str += xbya[pnum][2]+" Dmg: "+tagVal+statStr+tagColorClose+" & CDR";
+				else if(statType == 13) str += xbya[pnum][1]+" Dmg: "+tagVal+statStr+tagColorClose+" & CDR";
+				else if(statType == 14) str += "Crit. Chance: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 15) str += "Att. Speed: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 16) str += "Defense: "+tagVal+statStr+tagColorClose;
+				else if(statType == 17) str += "Defense: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 18) str += "HP: "+tagVal+statStr+tagColorClose;
+				else if(statType == 19) str += "HP: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 20) str += "Heal per Room: "+tagVal+statStr+tagColorClose;
+				else if(statType == 21) str += "Heal per Room: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 22) str += "Guard Chance: "+tagVal+statStr+"%"+tagColorClose;
+				else if(statType == 23) str += "Move Speed: "+tagVal+statStr+"%"+tagColorClose;
 				str += "\n";
 			}
 			str += "Forge Dur.: "+FreeNumTag(it.durability)+"\n";
@@ -2156,7 +2154,7 @@ public class GUI : MonoBehaviour {
 	private void ini(){		//after script is started, call ini
 		//ui
 		float distToParentX = 0.202f;
-		float distToParentY = 0.215f;
+		float startX = 0.215f;
 		isWebPlayer = true;
 		if(isWebPlayer){ showIGGandGreenlight = false; }
 		for(int i=0;i<4;i++){
@@ -2165,10 +2163,10 @@ public class GUI : MonoBehaviour {
 			ingameFrame[i].GetComponent<SpriteRenderer>().color = GC_main.player_colors[i];
 			backgroundFrame[i].GetComponent<SpriteRenderer>().color = GC_main.player_colors[i];
 			ingameClassIcon[i].GetComponent<SpriteRenderer>().color = GC_main.player_colors[i];
-			ingameText[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+distToParentY, 0.93f);	//text at top left, values of stats
-			itValue[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+distToParentY+0.1f, 0.93f);	//text at top left, values of stats
-			itLevel[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+distToParentY+0.032f, 0.98f);	//level text '...'
-			itLevelValue[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+distToParentY+0.102f, 0.98f);	//level value 'x y '
+			ingameText[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+startX, 0.93f);	//text at top left, values of stats
+			itValue[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+startX+0.1f, 0.93f);	//text at top left, values of stats
+			itLevel[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+startX+0.032f, 0.98f);	//level text '...'
+			itLevelValue[i] = GSF.createObj(parentFixed, "TEXT_left", distToParentX*i+startX+0.102f, 0.98f);	//level value 'x y '
 			ingameUpdateValues(i);
 			changeText(ingameText[i], "Att. Rating:\nDef. Rating:\ngold:");
 			changeText(itLevel[i], "level:\nexp:");
