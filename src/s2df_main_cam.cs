@@ -1390,8 +1390,7 @@ public class s2df_main_cam : MonoBehaviour
 		{
 			return;
 		}
-		GameObject new_hero = player_heroes[i];
-		obj_player playerScript = new_hero.GetComponent<obj_player>();
+		obj_player playerScript = player_heroes[i].GetComponent<obj_player>();
 		//
 		if(itemAction == 3)
 		{
@@ -1574,24 +1573,24 @@ public class s2df_main_cam : MonoBehaviour
 		{
 			// Free slots are searched starting at index 2, giving the order 2, 3, 0, 1. Only the
 			// first free slot gets a bot.
-			int questI = (i+2)%player_active.Length;
-			if(!player_active[questI])
+			int slot = (i+2)%player_active.Length;
+			if(!player_active[slot])
 			{
-			    if(questI <= 1)
+			    if(slot <= 1)
 				{
-					createHero(questI, 2);
+					createHero(slot, 2);
 				}
-				else if(questI == 2)
+				else if(slot == 2)
 				{
-					 createHero(questI, 1);
+					 createHero(slot, 1);
 				}
 				else
 				{
-					 createHero(questI, 0);
+					 createHero(slot, 0);
 				}
-				player_active[questI] = true;
-				player_heroes[questI].GetComponent<AI_unit>().AI_activated = true;
-				GC_gui.botJoinsIngame(questI);
+				player_active[slot] = true;
+				player_heroes[slot].GetComponent<AI_unit>().AI_activated = true;
+				GC_gui.botJoinsIngame(slot);
 				return;
 			}
 		}
@@ -1862,9 +1861,9 @@ public class s2df_main_cam : MonoBehaviour
 		string pu_dropStrMid = "Powerup/pu_money_5";
 		string pu_dropStrMidMid = "Powerup/pu_money_10";
 		//- create
-		for(int i = 0; i < 7; i++)
+		for(int i = 0; i < tiles_height; i++)
 		{
-			for(int j = 0; j < 17; j++)
+			for(int j = 0; j < tiles_width; j++)
 			{
 				//- skip room middle
 				if (i == 3 && j >= 6 && j <= 10)
@@ -1926,7 +1925,7 @@ public class s2df_main_cam : MonoBehaviour
 	private void CheckPlayerDeath()
 	{
 		//- count players
-		int indicator = 0;
+		int playersLeft = 0;
 		int force = -1;
 		bool sameForce = true;
 		for(int i=0; i<player_active.Length; i++)
@@ -1943,20 +1942,20 @@ public class s2df_main_cam : MonoBehaviour
 				{
 					sameForce = false;
 				}
-				indicator++;
+				playersLeft++;
 			}
 		}
 		//
 		if(modePVP)
 		{
-			if(indicator <= 0 || sameForce)
+			if(playersLeft <= 0 || sameForce)
 			{
-				GC_pvp.RoundOver(indicator, force);
+				GC_pvp.RoundOver(playersLeft, force);
 			}
 		}
 		else
 		{
-			if(indicator <= 0)
+			if(playersLeft <= 0)
 			{
 				GameOver();
 			}
@@ -3902,8 +3901,7 @@ public class s2df_main_cam : MonoBehaviour
 		float x_pos = tile_pos.x + 1 + at_room.x*room_width;
 		// This is the inverse of get_tile_pos, including its 0.2 vertical offset.
 		float y_pos = tile_pos.y + 1 + 0.2f + at_room.y*room_height;
-		Vector2 v = new Vector2(x_pos, y_pos);
-		return v;
+		return new Vector2(x_pos, y_pos);
 	}
 
 	///
@@ -3972,18 +3970,18 @@ public class s2df_main_cam : MonoBehaviour
 			List<int> unassigned = new List<int>();
 			for(int i=0; i<forceControl.Length; i++)
 			{
-				int force = forceControl[i];
-				int pNum = i;
+				int pNum = forceControl[i];
+				int force = i;
 				//-- player?
-				if(force >= 0 && force < player_active.Length && player_heroes[force] != null && player_active[force])
+				if(pNum >= 0 && pNum < player_active.Length && player_heroes[pNum] != null && player_active[pNum])
 				{
 					//- set player on spawnpositions
-					PrepareCharForPVP(pNum, force, forceStartPos);
-					alreadySet[force] = true;
+					PrepareCharForPVP(force, pNum, forceStartPos);
+					alreadySet[pNum] = true;
 				}
 				else
 				{
-					unassigned.Add(pNum);
+					unassigned.Add(force);
 				}
 			}
 			// noBotsYetPVP is set by StartPVP and cleared here, so bots are created once per match
@@ -4001,16 +3999,16 @@ public class s2df_main_cam : MonoBehaviour
 					{
 						break;
 					}
-					int pNum = unassigned[0];
-					int force = i;
+					int force = unassigned[0];
+					int pNum = i;
 					//-- asign systemPlayerobj to right slot & activate it
-					GC_pvp.forceControl[pNum] = force;
-					unassigned.Remove(pNum);
-					player_active[force] = true;
-					PlayerCreateChampion(force, GC_pvp.forceBotChamp[pNum]);
-					player_heroes[force].GetComponent<AI_unit>().AI_activated = true;
+					GC_pvp.forceControl[force] = pNum;
+					unassigned.Remove(force);
+					player_active[pNum] = true;
+					PlayerCreateChampion(pNum, GC_pvp.forceBotChamp[force]);
+					player_heroes[pNum].GetComponent<AI_unit>().AI_activated = true;
 					//-- prepare system playerobj for match
-					PrepareCharForPVP(pNum, force, forceStartPos);
+					PrepareCharForPVP(force, pNum, forceStartPos);
 				}
 				noBotsYetPVP = false;
 			}
@@ -4371,8 +4369,8 @@ public class s2df_main_cam : MonoBehaviour
 		{
 			return true;
 		}
-		int x = (int) pos.x;
-		int y = (int) pos.y;
+		int x = pos.x;
+		int y = pos.y;
 		int nbs = map_nbs_count(x, y);
 		// A cell touching 2 or more rooms is rejected. New rooms never join two existing rooms, so
 		// the layout stays a tree, and any room with one neighbour is a dead end.
@@ -4818,84 +4816,84 @@ public class s2df_main_cam : MonoBehaviour
 				// Walls go half a room from the cell origin, for example (4+0.5)*19 floored is 85,
 				// with offsets of ±9 and ±4 for each side. A door wall and a door are placed only
 				// where a neighbour exists.
-				Vector2 bottom_left_corner = new Vector2(Mathf.Floor((x + 0.5f)*room_width), Mathf.Floor((y + 0.5f)*room_height));
-				float pos_x = bottom_left_corner.x;
-				float pos_y = bottom_left_corner.y + room_offset_y; //top, bottom stay the same
-				string top_bottom = "top";
+				Vector2 room_center = new Vector2(Mathf.Floor((x + 0.5f)*room_width), Mathf.Floor((y + 0.5f)*room_height));
+				float pos_x = room_center.x;
+				float pos_y = room_center.y + room_offset_y; //top, bottom stay the same
+				string side = "top";
 				if(bool_rooms[3])
 				{
 					//-- top+door
-					GameObject walls_bottom_door = GSF.createObj(room_obj, "walls_" + top_bottom + "_door", pos_x, pos_y);
-					walls.Add(walls_bottom_door);
+					GameObject walls_top_door = GSF.createObj(room_obj, "walls_" + side + "_door", pos_x, pos_y);
+					walls.Add(walls_top_door);
 					//- top+door
-					GameObject door_bottom = GSF.createObj(room_obj, "door_" + top_bottom, pos_x, pos_y);
-					doors.Add(door_bottom);
+					GameObject door_top = GSF.createObj(room_obj, "door_" + side, pos_x, pos_y);
+					doors.Add(door_top);
 				}
 				else
 				{
 					//--- top
-					GameObject walls_bottom = GSF.createObj(room_obj, "walls_" + top_bottom, pos_x, pos_y);
-					walls.Add(walls_bottom);
+					GameObject walls_top = GSF.createObj(room_obj, "walls_" + side, pos_x, pos_y);
+					walls.Add(walls_top);
 				}
 				
-				pos_x = bottom_left_corner.x;
-				pos_y = bottom_left_corner.y - room_offset_y;//top, bottom stay the same
-				top_bottom = "bottom";
+				pos_x = room_center.x;
+				pos_y = room_center.y - room_offset_y;//top, bottom stay the same
+				side = "bottom";
 				
 				if(bool_rooms[1])
 				{
 					//-- bottom+door
-					GameObject walls_bottom_door = GSF.createObj(room_obj, "walls_" + top_bottom + "_door", pos_x, pos_y);
+					GameObject walls_bottom_door = GSF.createObj(room_obj, "walls_" + side + "_door", pos_x, pos_y);
 					walls.Add(walls_bottom_door);
 					//- bottom+door
-					GameObject door_bottom = GSF.createObj(room_obj, "door_" + top_bottom, pos_x, pos_y);
+					GameObject door_bottom = GSF.createObj(room_obj, "door_" + side, pos_x, pos_y);
 					doors.Add(door_bottom);
 				}
 				else
 				{
 					//--- bottom
-					GameObject walls_bottom = GSF.createObj(room_obj, "walls_" + top_bottom, pos_x, pos_y);
+					GameObject walls_bottom = GSF.createObj(room_obj, "walls_" + side, pos_x, pos_y);
 					walls.Add(walls_bottom);
 				}
 				
-				pos_x = bottom_left_corner.x + room_offset_x;//right,left stay the same
-				pos_y = bottom_left_corner.y;
-				top_bottom = "right";
+				pos_x = room_center.x + room_offset_x;//right,left stay the same
+				pos_y = room_center.y;
+				side = "right";
 				
 				if(bool_rooms[0]) //if right there
 				{
 					//-- right+door
-					GameObject walls_left_door = GSF.createObj(room_obj, "walls_" + top_bottom + "_door", pos_x, pos_y);
-					walls.Add(walls_left_door);
-					//- right+door
-					GameObject door_left = GSF.createObj(room_obj, "door_" + top_bottom, pos_x, pos_y);
-					doors.Add(door_left);
-				}
-				else
-				{
-					//--- right
-					GameObject walls_left = GSF.createObj(room_obj, "walls_" + top_bottom, pos_x, pos_y);
-					walls.Add(walls_left);
-				}
-				
-				pos_x = bottom_left_corner.x - room_offset_x;//right,left stay the same
-				pos_y = bottom_left_corner.y;
-				top_bottom = "left";
-				
-				if(bool_rooms[2]) //if left there
-				{
-					//-- left+door
-					GameObject walls_right_door = GSF.createObj(room_obj, "walls_" + top_bottom + "_door", pos_x, pos_y);
+					GameObject walls_right_door = GSF.createObj(room_obj, "walls_" + side + "_door", pos_x, pos_y);
 					walls.Add(walls_right_door);
-					//- left+door
-					GameObject door_right = GSF.createObj(room_obj, "door_" + top_bottom, pos_x, pos_y);
+					//- right+door
+					GameObject door_right = GSF.createObj(room_obj, "door_" + side, pos_x, pos_y);
 					doors.Add(door_right);
 				}
 				else
 				{
-					//--- left
-					GameObject walls_right = GSF.createObj(room_obj, "walls_" + top_bottom, pos_x, pos_y);
+					//--- right
+					GameObject walls_right = GSF.createObj(room_obj, "walls_" + side, pos_x, pos_y);
 					walls.Add(walls_right);
+				}
+				
+				pos_x = room_center.x - room_offset_x;//right,left stay the same
+				pos_y = room_center.y;
+				side = "left";
+				
+				if(bool_rooms[2]) //if left there
+				{
+					//-- left+door
+					GameObject walls_left_door = GSF.createObj(room_obj, "walls_" + side + "_door", pos_x, pos_y);
+					walls.Add(walls_left_door);
+					//- left+door
+					GameObject door_left = GSF.createObj(room_obj, "door_" + side, pos_x, pos_y);
+					doors.Add(door_left);
+				}
+				else
+				{
+					//--- left
+					GameObject walls_left = GSF.createObj(room_obj, "walls_" + side, pos_x, pos_y);
+					walls.Add(walls_left);
 				}
 			}
 		}
