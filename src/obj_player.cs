@@ -378,7 +378,6 @@ public class obj_player : MonoBehaviour {
 		}
 		
 		
-		//تنظیم السکیل
 		//new stats from n10
 		float[] fNewStats = new float[] {0,0,0,0,0,0,0};
 
@@ -783,15 +782,11 @@ public class obj_player : MonoBehaviour {
 	}//playerSetLevel()
 	
 	public void playerAddBossExp(){
-		int gainedEXP = GSF.roomExp * GSF.roomExpBossMulti;
-		
-		calcAddRoomExp(gainedEXP);
+		calcAddRoomExp(GSF.roomExp * GSF.roomExpBossMulti);
 	}//playerAddBossExp
 	
 	public void playerAddRoomExp(){
-		int gainedEXP = GSF.roomExp;
-		
-		calcAddRoomExp(gainedEXP);
+		calcAddRoomExp(GSF.roomExp);
 	}//playerAddRoomExp
 	
 	void calcAddRoomExp( int e ){
@@ -907,9 +902,7 @@ public class obj_player : MonoBehaviour {
 		float CCdamageDiff = statCC * (items.CCdamageMulti - 1) / 100; 
 
 		
-		float calc_factor_toughness = calc_skillDamage * (1 + CCdamageDiff);
-
-		return calc_factor_toughness;
+		return calc_skillDamage * (1 + CCdamageDiff);
 	}//playerUpdateOffRating
 	
 	public float GetDefRating(){
@@ -926,9 +919,7 @@ public class obj_player : MonoBehaviour {
 
 		// HP, defense and lifesteal are weighted 1/14, 1/7 and 1/3.5. Gold chance and move speed
 		// scale the sum.
-		float calc_factor_toughness = (defHP /14 + defDEF /7 + defLak /3.5f) * (1 + gcFactor + msFactor);
-
-		return calc_factor_toughness;
+		return (defHP /14 + defDEF /7 + defLak /3.5f) * (1 + gcFactor + msFactor);
 	}//playerUpdateDefRating
 	
 	public Vector2 GetRatingChanges(Item it){

@@ -181,8 +181,7 @@ public class obj_unit : MonoBehaviour
 		// The velocity is zeroed while paused so physics does not keep carrying the unit.
 		if(GC_main.is_pause())
 		{
-			Vector2 tempVec = new Vector2 (0, 0);
-			r2D.velocity = tempVec;
+			r2D.velocity = new Vector2 (0, 0);
 			return;
 		}
 		//name
@@ -388,8 +387,7 @@ public class obj_unit : MonoBehaviour
 		{
 			x_vel = 0;
 		}
-		Vector2 tempVec = new Vector2 (x_vel, y_vel);
-		r2D.velocity = tempVec;
+		r2D.velocity = new Vector2 (x_vel, y_vel);
 		
 		//flip
 		if(UNIT_move_flip && allowSkills)
@@ -565,17 +563,16 @@ public class obj_unit : MonoBehaviour
 		float key_adjust_x = auto_move_x;
 		// auto_move_x is applied in facing terms. The sign is inverted when facing left, except
 		// during a flinch.
-		bool moveRight = face_right ? false : true;
+		bool invertX = face_right ? false : true;
 		if(GC_Animation && GC_Animation.isFlinch)
 		{
-			moveRight = false;
+			invertX = false;
 		}
-		if(moveRight)
+		if(invertX)
 		{
 			key_adjust_x = -key_adjust_x;
 		}
-		Vector2 tempVec = new Vector2 (key_adjust_x, auto_move_y);
-		r2D.velocity = tempVec;
+		r2D.velocity = new Vector2 (key_adjust_x, auto_move_y);
 	}
 
 	public void unit_heal_perc(float heal_perc)
@@ -607,8 +604,7 @@ public class obj_unit : MonoBehaviour
 		{
 			return false;
 		}
-		bool isAllowSkill = checkAllowSkills();
-		if(isAllowSkill)
+		if(checkAllowSkills())
 		{
 			return GC_Animation.PlaySkill(nsk);
 		}
@@ -643,8 +639,7 @@ public class obj_unit : MonoBehaviour
 			return false;
 		}
 		// The cooldown is applied only when the animation really starts.
-		bool hasPlaySkill = unitUseSkill(skillName[i]);
-		if(hasPlaySkill)
+		if(unitUseSkill(skillName[i]))
 		{
 			applyCooldown(i);
 			return true;
@@ -932,8 +927,7 @@ public class obj_unit : MonoBehaviour
 				}
 			}
 		}
-		Buff this_buff = GSF.copyBuff(AllSkills.b[buffName]);
-		allBuffs.Add(this_buff);
+		allBuffs.Add(GSF.copyBuff(AllSkills.b[buffName]));
 		buffObj.transform.parent = gameObject.transform;
 		allBuffObjs.Add(buffObj);
 		buffChanged = true;
