@@ -268,8 +268,8 @@ public class AI_unit : MonoBehaviour
 	{
 		if(newState < 0)
 		{
-			float ranDeath	= Random.Range(0f, 100f);
-			behaviorState	= ranDeath <= behLaziness? 1 : 2;
+			float ranLazy	= Random.Range(0f, 100f);
+			behaviorState	= ranLazy <= behLaziness? 1 : 2;
 		}
 		else if(newState == 0)
 		{
@@ -282,8 +282,8 @@ public class AI_unit : MonoBehaviour
 			}
 			else
 			{
-				float ranDeath	= Random.Range(0f, 100f);
-				behaviorState	= ranDeath <= behLaziness? 1 : 2;
+				float ranLazy	= Random.Range(0f, 100f);
+				behaviorState	= ranLazy <= behLaziness? 1 : 2;
 			}
 		}
 		else
@@ -999,14 +999,14 @@ public class AI_unit : MonoBehaviour
 		ignoreDestr		= false;
 		
 		int[]	enList		= new int[4];
-		int[]	desList		= new int[4];
+		int[]	abyssList	= new int[4];
 		int[]	destrList	= new int[4];
 		int[]	weightList	= new int[4];
 		
 		for(int i=0; i<enList.Length; ++i)
 		{
 			enList[i] 		= 0;
-			desList[i]		= 0;
+			abyssList[i]	= 0;
 			destrList[i]	= 0;
 			weightList[i]	= 0;
 		}
@@ -1039,7 +1039,7 @@ public class AI_unit : MonoBehaviour
 				
 				if(child.tag == "abyss")
 				{
-					desList[quad]		+= 1;
+					abyssList[quad]		+= 1;
 				}
 				else if(child.tag == "destr")
 				{
@@ -1054,7 +1054,7 @@ public class AI_unit : MonoBehaviour
 			// Enemies in the two side-adjacent quadrants add 20 each: quadrants 0 and 3 count 1
 			// and 2, while 1 and 2 count 0 and 3.
 			weightList[i]	+= enList[i] * 100;
-			weightList[i]	+= desList[i] * 2;
+			weightList[i]	+= abyssList[i] * 2;
 			weightList[i]	+= destrList[i] * 1;
 			
 			// quadrants near me, ignore me, ignore near

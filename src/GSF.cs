@@ -172,8 +172,8 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	}
 
 	public static GameObject createShot(GameObject caster, string prefab_name, float x, float y, float _angle, Vector3 scale, int skillIndex, bool allowFlip) {
-	    s2df_main_cam test_main_cam = Camera.main.GetComponent<s2df_main_cam>();
-        GameObject clon = createObj(test_main_cam.parent_shots, "Shots/" + prefab_name, x, y);
+	    s2df_main_cam main_cam = Camera.main.GetComponent<s2df_main_cam>();
+        GameObject clon = createObj(main_cam.parent_shots, "Shots/" + prefab_name, x, y);
 
 
 
@@ -227,7 +227,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 		    }
 		    shot_clon.Start_custom();
 		}
-		test_main_cam.addShot(clon);
+		main_cam.addShot(clon);
 	    return clon;
 	}
 	
@@ -338,14 +338,14 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
                 if(gravity_ != 0) {sin_xCurve -= (i * i * 0.5f * gravity_) / (shotGravityFactor * 200);}
                 // GetComponent returns the first box collider, which is the prefab's own, so every
                 // copy is offset from the same base.
-                BoxCollider2D clonC1 = (BoxCollider2D)clon.GetComponent<BoxCollider2D>();
+                BoxCollider2D clonC1 = clon.GetComponent<BoxCollider2D>();
                 if(clonC1) {
                     BoxCollider2D newCollider1 = clon.AddComponent<BoxCollider2D>();
                     newCollider1.size = clonC1.size;
                     newCollider1.center = new Vector2(clonC1.center.x + cos_xCurve, clonC1.center.y + sin_xCurve);
                     newCollider1.isTrigger = clonC1.isTrigger;
                 }
-                CircleCollider2D clonC2 = (CircleCollider2D)clon.GetComponent<CircleCollider2D>();
+                CircleCollider2D clonC2 = clon.GetComponent<CircleCollider2D>();
                 if(clonC2) {
                     CircleCollider2D newCollider2 = clon.AddComponent<CircleCollider2D>();
                     newCollider2.radius = clonC2.radius;
@@ -359,9 +359,9 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	    clonZone.HitGrounded = clonAddHitGrounded;
 		if(dangerZone) {
             clonZone.dangerZone = true;
-			BoxCollider2D parentC = (BoxCollider2D)parent_obj.GetComponent<BoxCollider2D>();
+			BoxCollider2D parentC = parent_obj.GetComponent<BoxCollider2D>();
 			if(parentC) {
-				BoxCollider2D clonC = (BoxCollider2D)clon.GetComponent<BoxCollider2D>();
+				BoxCollider2D clonC = clon.GetComponent<BoxCollider2D>();
 				clonC.size = parentC.size;
 			}
         }
@@ -371,9 +371,9 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	
 	
 	public static GameObject createEffect(string prefab_name, float x, float y) {
-	    s2df_main_cam test_main_cam = Camera.main.GetComponent<s2df_main_cam>();
-        GameObject clon = createObj(test_main_cam.parent_effects, "Effects/" + prefab_name, x, y);
-        test_main_cam.addEffect(clon);
+	    s2df_main_cam main_cam = Camera.main.GetComponent<s2df_main_cam>();
+        GameObject clon = createObj(main_cam.parent_effects, "Effects/" + prefab_name, x, y);
+        main_cam.addEffect(clon);
 	    return clon;
 	}
 	
@@ -452,8 +452,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	}
 	
 	public static Buff copyBuff(Buff inBu) { //used by game_skills to copy buffs from buffList to unit with "new Buff()"
-	    Buff b = new Buff(inBu.prefabName, inBu.duration, inBu.isEndu, inBu.isInvi, inBu.damageTaken);
-	    return b;
+	    return new Buff(inBu.prefabName, inBu.duration, inBu.isEndu, inBu.isInvi, inBu.damageTaken);
 	}
 	
 	
@@ -461,8 +460,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	/// gravity times gravity_factor is 12 units per second. A delta of 0.5 lowers z speed by 6.
 	/// </summary>
 	public static float applyGravity(float vec_z, float delta) {
-	    float newZ = vec_z - gravity * gravity_factor * delta;
-	    return newZ;
+	    return vec_z - gravity * gravity_factor * delta;
 	}
 
 
@@ -586,8 +584,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	/// </summary>
 	public static T[] ArrayAdd<T>(T[] arr, T newValue) {
 		if(arr.Length <= 0) {
-			T[] singleArr = new T[]{newValue};
-			return singleArr;
+			return new T[]{newValue};
 		}
 	
 		T[] newarr = new T[arr.Length +1];
@@ -689,8 +686,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 			else {charIndex = charList.IndexOf('/', charIndex +1);}
 		}
 		charArray = charList.ToArray();
-		string textColorRemoved = new string(charArray);
 		
-		return textColorRemoved;
+		return new string(charArray);
 	}
 }

@@ -6,11 +6,11 @@ public class enemy_data
 {
     //ENEMIES
     //SPAWNER
-    public static void spawn_enemy(List<GameObject> enemy_list, GameObject this_parent, Vector2 bottom_left_corner, float x, float y, int playerCount, string[] enemyList)
+    public static void spawn_enemy(List<GameObject> enemy_list, GameObject this_parent, Vector2 bottom_left_corner, float x, float y, int playerCount, string[] enemyTypes)
     {
-        if (enemyList.Length <= 0) return;
-        int rnd = UnityEngine.Random.Range(0, enemyList.Length);
-        GameObject enemy = GSF.createObj(this_parent, "Enemies/" + enemyList[rnd], bottom_left_corner.x + x, bottom_left_corner.y + y);
+        if (enemyTypes.Length <= 0) return;
+        int rnd = UnityEngine.Random.Range(0, enemyTypes.Length);
+        GameObject enemy = GSF.createObj(this_parent, "Enemies/" + enemyTypes[rnd], bottom_left_corner.x + x, bottom_left_corner.y + y);
         enemy_list.Add(enemy);
 
         if (playerCount > 1)

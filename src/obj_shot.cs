@@ -226,9 +226,7 @@ public class obj_shot : MonoBehaviour {
 		}
 		
 		
-		Vector2 v2 = new Vector2(SHOT_move_x , SHOT_move_y + SHOT_grav_y);
-		
-		r2D.velocity = v2;
+		r2D.velocity = new Vector2(SHOT_move_x , SHOT_move_y + SHOT_grav_y);
 	}//shot_move
 	
 	public void ShotRebound(){
@@ -239,8 +237,7 @@ public class obj_shot : MonoBehaviour {
 		float angle = SHOT_Angle + 180;
 		
 		// Reverses direction with up to 30 degrees of random spread.
-		float random = Random.Range(-30f , 30f);
-		angle += random;
+		angle += Random.Range(-30f , 30f);
 		
 		// Keeps the angle within 0..360.
 		if (angle < 0){
