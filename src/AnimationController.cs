@@ -215,8 +215,7 @@ public class AnimationController : MonoBehaviour {
 		}
 		// Hero stat scaling applies to every player animation except "stand".
 		if (atAni != "stand" && GC_player) {
-			float speedMul = calcHeroSpeedMultiplier();
-			frameDuration *= speedMul;
+			frameDuration *= calcHeroSpeedMultiplier();
 		}
 		frameTimer = frameDuration;
 		GC_spriteRen.sprite = activeAni.frames[0];

@@ -56,8 +56,7 @@ public class GUI_text_shadow : MonoBehaviour {
 		if (shadow != null) {
 			// Uses a fixed offset rather than the font-size offset from Start, and keeps the
 			// shadow's current depth.
-			Vector3 _pos_ = new Vector3(_pos.x+0.0011f, _pos.y-0.0011f, shadow.transform.position.z);
-			shadow.transform.position = _pos_;
+			shadow.transform.position = new Vector3(_pos.x+0.0011f, _pos.y-0.0011f, shadow.transform.position.z);
 		}
 	}
 	

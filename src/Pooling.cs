@@ -107,8 +107,7 @@ public class Pooling : MonoBehaviour {
 			// Bosses are not returned to the pool. A fresh object is enqueued in their place so
 			// the pool size stays the same, and the caller receives false.
 			if(ou.is_boss || ou.is_bossAd){
-				GameObject o = IncreasePoolByOne(i);
-				Q.Enqueue(o);
+				Q.Enqueue(IncreasePoolByOne(i));
 				return false;
 			}
 		}

@@ -278,13 +278,13 @@ public class Version : MonoBehaviour {
 			// Lists of two or fewer are returned whole, including empty ones.
 			if (_list__.Length <= _amo_) {return _list__;}
 			
-			string[] _2 = new string[_amo_];
+			string[] _picked = new string[_amo_];
 			int index = Random.Range(0, _list__.Length);
-			_2[0] = _list__[index];
+			_picked[0] = _list__[index];
 			// Adding 1 to Length-1 before the modulo always picks a different index from the
 			// first, so the two enemy types differ.
-			_2[1] = _list__[(index+Random.Range(1, _list__.Length)) % _list__.Length];
-			return _2;
+			_picked[1] = _list__[(index+Random.Range(1, _list__.Length)) % _list__.Length];
+			return _picked;
 		}	
 	}
 	

@@ -142,7 +142,7 @@ public class items {
                 fullQua += rndQua;
             }
         }
-        valueMulti[maxQuaID] = (float)(numStats - fullQua);
+        valueMulti[maxQuaID] = numStats - fullQua;
 
         List<int> possibleStat = new List<int>();
         for (int i = 0; i < items.basicItemTypeStats.GetLength(1); i++)
