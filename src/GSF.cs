@@ -301,7 +301,7 @@ public static GameObject createObjRaw(GameObject parent_obj, string prefab_name,
 	    if(clon.GetComponent<AnimationSimple>()) {MonoBehaviour.Destroy(clon.GetComponent<AnimationSimple>());}
 	    if(clon.rigidbody2D) {MonoBehaviour.Destroy(clon.rigidbody2D);}
 	    foreach(Transform child in clon.transform) {//Sprites
-		    if(child.tag != "sprite") {continue;} //Fix #1
+		    if(child.tag != "sprite") {continue;}
 		    MonoBehaviour.Destroy(child.gameObject);
 	    }
 	    // Flight values are read before obj_shot is destroyed, because the projection below needs

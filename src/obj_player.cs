@@ -378,7 +378,7 @@ public class obj_player : MonoBehaviour {
 		}
 		
 		
-		//new stats from n10
+		//new stats
 		float[] fNewStats = new float[] {0,0,0,0,0,0,0};
 
 		for (int i = 0; i < levelUpgrades.Length; i++){
